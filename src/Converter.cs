@@ -35,11 +35,9 @@ namespace OfficeHTMLConverter
         {
             List<UploadedFileInfo> newFileList = new List<UploadedFileInfo>();
 
-            // Only null is rejected here; an empty string falls through to the existence checks
-            // below and fails there.
-            if (sourceFilePath == null)
+            if (string.IsNullOrEmpty(sourceFilePath))
                 throw new Exception("FileName cannot be null or empty");
-            if (targetDirectory == null)
+            if (string.IsNullOrEmpty(targetDirectory))
                 throw new Exception("TargetDirectory cannot be null or empty");
 
             if (!File.Exists(sourceFilePath))
@@ -280,15 +278,14 @@ namespace OfficeHTMLConverter
                 string refTargetFileName = Path.Combine(refTargetDirectory.ToString(), relativeFileName + ".htm");
 
 
+                appPowerPoint.DisplayAlerts = PpAlertLevel.ppAlertsNone;
+
                 // The three false flags open the presentation without read-only mode, without an
                 // untitled copy and without a window.
                 Powerpointdoc = appPowerPoint.Presentations.Open(refSourceFileName, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
 
                 // This produces the page for the whole presentation as one entry.
                 Powerpointdoc.SaveAs(refTargetFileName, PpSaveAsFileType.ppSaveAsHTML, MsoTriState.msoCTrue);
-                // Alerts are turned off only after the save, so they do not apply to the open and
-                // save above.
-                appPowerPoint.DisplayAlerts = PpAlertLevel.ppAlertsNone;
 
                 //Note: HTML files need the target fileExtension be xxxx.htm
                 //      rather than xxxx.html so we do not use the Path.ChangeExtension
@@ -350,9 +347,9 @@ namespace OfficeHTMLConverter
                 VisWebPageSettings webPageSettings = (VisWebPageSettings)saveAsWeb.WebPageSettings;
 
                 // The pages are written under the full target path; the title shown in the browser
-                // is that same full path.
+                // is the file name only, so it does not expose the directory structure.
                 webPageSettings.TargetPath = targetFile;
-                webPageSettings.PageTitle = targetFile;
+                webPageSettings.PageTitle = relativeFileName;
                 webPageSettings.DispScreenRes = Microsoft.Office.Interop.Visio.SaveAsWeb.VISWEB_DISP_RES.res768x1024;
                 // Quiet and silent modes keep Visio from showing progress or prompts during the
                 // save, and OpenBrowser 0 keeps it from launching a browser afterwards.
@@ -376,8 +373,7 @@ namespace OfficeHTMLConverter
             }
             finally
             {
-                // Unlike the other converters Visio is not quit here; the reference is only
-                // dropped.
+                invApp.Quit();
                 invApp = null;
             }
             return newFileList;
