@@ -30,6 +30,18 @@ namespace OfficeHTMLConverter.Tests
             return path;
         }
 
+        /// <summary>
+        /// Converts the file, asserts that it gives one entry named as the file, written to
+        /// "<target>/<file name>.htm", and returns that page.
+        /// </summary>
+        private string SinglePage(string source)
+        {
+            UploadedFileInfo page = Assert.Single(Converter.ToHTML(source, target));
+            Assert.Equal(Path.GetFileName(source), page.FileName);
+            Assert.Equal(Path.Combine(target, Path.GetFileName(source) + ".htm"), page.WebPath);
+            return File.ReadAllText(page.WebPath);
+        }
+
         [Fact]
         public void WordDocumentBecomesOnePage()
         {
@@ -38,11 +50,7 @@ namespace OfficeHTMLConverter.Tests
                 + "<w:p><w:r><w:t>First </w:t></w:r><w:r><w:t>paragraph</w:t></w:r></w:p>"
                 + "<w:p><w:r><w:t>Second &amp; last</w:t></w:r></w:p></w:body></w:document>"));
 
-            UploadedFileInfo page = Assert.Single(Converter.ToHTML(source, target));
-
-            Assert.Equal("Report.DOCX", page.FileName);
-            Assert.Equal(Path.Combine(target, "Report.DOCX.htm"), page.WebPath);
-            string html = File.ReadAllText(page.WebPath);
+            string html = SinglePage(source);
             Assert.Contains("<p>First paragraph</p>", html);
             Assert.Contains("<p>Second &amp; last</p>", html);
 
@@ -89,11 +97,7 @@ namespace OfficeHTMLConverter.Tests
                 ("ppt/slides/slide10.xml", "<p:sld " + ns + "><a:p><a:r><a:t>Closing</a:t></a:r></a:p></p:sld>"),
                 ("ppt/slides/slide2.xml", "<p:sld " + ns + "><a:p><a:r><a:t>Opening</a:t></a:r></a:p></p:sld>"));
 
-            UploadedFileInfo page = Assert.Single(Converter.ToHTML(source, target));
-
-            Assert.Equal("Talk.pptx", page.FileName);
-            Assert.Equal(Path.Combine(target, "Talk.pptx.htm"), page.WebPath);
-            string html = File.ReadAllText(page.WebPath);
+            string html = SinglePage(source);
             Assert.InRange(html.IndexOf("<p>Opening</p>"), 0, html.IndexOf("<p>Closing</p>") - 1);
         }
 
@@ -109,11 +113,7 @@ namespace OfficeHTMLConverter.Tests
                 ("visio/pages/page1.xml", "<PageContents " + v + "><Shapes><Shape><Text>Desk</Text></Shape></Shapes></PageContents>"),
                 ("visio/pages/page2.xml", "<PageContents " + v + "><Shapes><Shape><Text>Socket</Text></Shape></Shapes></PageContents>"));
 
-            UploadedFileInfo page = Assert.Single(Converter.ToHTML(source, target));
-
-            Assert.Equal("Plan.vsdx", page.FileName);
-            Assert.Equal(Path.Combine(target, "Plan.vsdx.htm"), page.WebPath);
-            string html = File.ReadAllText(page.WebPath);
+            string html = SinglePage(source);
             Assert.Contains("<title>Plan.vsdx</title>", html);
             Assert.Contains("<h2>Floor</h2>\n<p>Desk</p>", html);
             Assert.Contains("<h2>Wiring</h2>\n<p>Socket</p>", html);
