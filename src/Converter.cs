@@ -210,7 +210,7 @@ namespace OfficeHTMLConverter
 
                 //we dont need the full path they can be relative, not to mention fullpath gets stored in the database 
                 //and it would have exposes the whole directory structure
-                string relativeFileName = Path.GetFileName(refSourceFileName.ToString());
+                string relativeFileName = Path.GetFileName(refSourceFileName);
 
                 //loop through the excel sheets
                 while (excelsheets.MoveNext())
@@ -271,11 +271,11 @@ namespace OfficeHTMLConverter
             {
                 //we dont need the full path they can be relative, not to mention fullpath gets stored in the database 
                 //and it would have exposes the whole directory structure
-                string relativeFileName = Path.GetFileName(refSourceFileName.ToString());
+                string relativeFileName = Path.GetFileName(refSourceFileName);
 
                 // As with Word, ".htm" is appended to the full file name, giving for example
                 // "slides.pptx.htm".
-                string refTargetFileName = Path.Combine(refTargetDirectory.ToString(), relativeFileName + ".htm");
+                string refTargetFileName = Path.Combine(refTargetDirectory, relativeFileName + ".htm");
 
 
                 appPowerPoint.DisplayAlerts = PpAlertLevel.ppAlertsNone;
@@ -290,7 +290,7 @@ namespace OfficeHTMLConverter
                 //Note: HTML files need the target fileExtension be xxxx.htm
                 //      rather than xxxx.html so we do not use the Path.ChangeExtension
 
-                newFileList.Add(new UploadedFileInfo(relativeFileName, refTargetFileName.ToString()));
+                newFileList.Add(new UploadedFileInfo(relativeFileName, refTargetFileName));
             }
             catch (System.Runtime.InteropServices.COMException)
             {
@@ -330,7 +330,7 @@ namespace OfficeHTMLConverter
             {
                 //we dont need the full path they can be relative, not to mention fullpath gets stored in the database 
                 //and it would have exposes the whole directory structure
-                string relativeFileName = Path.GetFileName(refSourceFileName.ToString());
+                string relativeFileName = Path.GetFileName(refSourceFileName);
 
                 string targetFile = Path.Combine(refTargetDirectory, relativeFileName + ".htm");
 
@@ -358,7 +358,7 @@ namespace OfficeHTMLConverter
                 webPageSettings.NavBar = 1;
                 webPageSettings.PanAndZoom = 1;
                 webPageSettings.Search = 1;
-                webPageSettings.OpenBrowser = (short)0;
+                webPageSettings.OpenBrowser = 0;
                 webPageSettings.PropControl = 0;
 
                 // One entry is returned for the whole drawing even though Visio writes a page per
