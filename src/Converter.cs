@@ -153,14 +153,10 @@ namespace OfficeHTMLConverter
             }
             finally
             {
-                object saveChanges = System.Reflection.Missing.Value;
-                object originalFormat = System.Reflection.Missing.Value;
-                object routeDocument = System.Reflection.Missing.Value;
-
                 // Quit runs on success and on failure so no Word process is left running; the
                 // missing save argument leaves the choice to Word, whose alerts were turned off
                 // above only if the open succeeded.
-                appWord.Quit(ref saveChanges, ref originalFormat, ref routeDocument);
+                appWord.Quit(ref refMissing, ref refMissing, ref refMissing);
                 //relese the com object
                 appWord = null;
             }
