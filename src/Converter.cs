@@ -137,7 +137,7 @@ namespace OfficeHTMLConverter
 
                 //Note: HTML files need the target fileExtension be xxxx.htm
                 //      rather than xxxx.html so we do not use the Path.ChangeExtension
-                ((Word._Document)appWord.ActiveDocument).SaveAs(ref refSaveAsFileName,
+                appWord.ActiveDocument.SaveAs(ref refSaveAsFileName,
                     ref fileFormat, ref refMissing, ref refMissing,
                     ref refMissing, ref refMissing, ref refMissing,
                     ref refMissing, ref refMissing, ref refMissing,

@@ -74,12 +74,12 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    public class _Document
+    public class Document
     {
         private readonly string name;
         private readonly List<string> paragraphs;
 
-        internal _Document(string name, List<string> paragraphs)
+        internal Document(string name, List<string> paragraphs)
         {
             this.name = name;
             this.paragraphs = paragraphs;
@@ -94,13 +94,6 @@ namespace Microsoft.Office.Interop.Word
             if (!WdSaveFormat.wdFormatHTML.Equals(FileFormat))
                 throw new COMException("The stand-in saves only as HTML");
             Package.WritePage(FileName.ToString(), name, Package.Paragraphs(paragraphs));
-        }
-    }
-
-    public class Document : _Document
-    {
-        internal Document(string name, List<string> paragraphs) : base(name, paragraphs)
-        {
         }
     }
 }
